@@ -17,14 +17,26 @@ namespace Zenvavia.Unity.Runtime.Native
     /// same values
     /// </summary>
     /// <typeparam name="T"></typeparam>
-    [StructLayout(LayoutKind.Explicit)]
+    [StructLayout(LayoutKind.Sequential)]
     public unsafe struct NativeRingBuffer<T> where T : unmanaged
     {
         /// <summary>
         /// The only field: start, size and capacity live in the native block's header, so copies of
         /// this struct share and change the same state.
         /// </summary>
-        [FieldOffset(0)] private IntPtr _ptr;
+        private IntPtr _ptr;
+
+        /// <summary>
+        /// Allocates the native block: the header, then room for capacity values.
+        /// </summary>
+        /// <param name="capacity">The number of values the buffer can hold.</param>
+        public NativeRingBuffer(int capacity)
+        {
+            _ptr = Marshal.AllocHGlobal(sizeof(RingBufferHeader) + capacity * sizeof(T));
+            _Start = 0;
+            _Size = 0;
+            _Capacity = capacity;
+        }
 
         private int _Start
         {
