@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using Zenvavia.Unity.Model;
@@ -23,6 +24,17 @@ namespace Zenvavia.Unity.Runtime.Native {
 
                 return instance;
             }
+        }
+
+        /// <summary>
+        /// Initialises the native crash handler where the platform supports it, with its exit-flag file
+        /// in the app's data folder.
+        /// </summary>
+        private BelriTroNativeInterface()
+        {
+            IsPlatfromSupported = RuntimeInformation.IsOSPlatform(OSPlatform.Linux);
+            if (IsPlatfromSupported)
+                InitializeNative(Path.Combine(Application.persistentDataPath, "SolveRo.exitflag"));
         }
 
         /// <summary>

@@ -10,6 +10,11 @@ namespace UnityEngine
         public static void LogWarning(object message) => Console.WriteLine(message);
     }
 
+    public static class Application
+    {
+        public static string persistentDataPath => Environment.CurrentDirectory;
+    }
+
     public static class Mathf
     {
         public static int Min(int a, int b) => Math.Min(a, b);
