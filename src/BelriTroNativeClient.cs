@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.IO;
 using System.Runtime.CompilerServices;
 using Zenvavia.Unity.Model;
 using Zenvavia.Unity.Model.Attributes;
@@ -7,16 +8,29 @@ using Zenvavia.Unity.Model.Breadcrumbs;
 using Zenvavia.Unity.Runtime.Native.Base;
 using UnityEngine;
 
+[assembly: InternalsVisibleTo("Zenvavia.Unity.Tests")]
+[assembly: InternalsVisibleTo("Example")]
+
 namespace Zenvavia.Unity.Runtime.Native {
     internal sealed class BelriTroNativeClient : INativeClient, IDynamicAttributeProvider
     {
         /// <summary>
-        /// Always returns null, so callers get no client from this factory.
+        /// Creates the client and enables native reporting to the configured server, with the given attributes
+        /// and attachment files. Returns null where the platform doesn't support native handling.
         /// </summary>
         public static BelriTroNativeClient Create(ZenvaviaConfiguration config, ZenvaviaBreadcrumbs breadcrumbs,
             IDictionary<string, string> attributes, ICollection<string> attachments)
         {
-            return null;
+            if (!BelriTroNativeInterface.Instance.IsPlatfromSupported)
+                return null;
+
+            var client = new BelriTroNativeClient();
+            client.HandleNativeCrashes(config);
+            foreach (var attribute in attributes)
+                client.SetAttribute(attribute.Key, attribute.Value);
+            foreach (var path in attachments)
+                BelriTroNativeInterface.Instance.SetAttachmentFile(Path.GetFileName(path), path);
+            return client;
         }
         #region Detect crashes using native handling
         /// <summary>

@@ -1,7 +1,8 @@
-using System;
+using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 using Xunit;
+using Zenvavia.Unity.Model;
 using Zenvavia.Unity.Runtime.Native;
 
 /// <summary>
@@ -29,5 +30,28 @@ public class NativeTests
         Assert.Contains("file save.dat /tmp/save.dat\n", text);
         Assert.Contains("buffer log.txt\n", text);
         log.FreeNativeMemory();
+    }
+
+    [Theory]
+    [InlineData(" ")]
+    [InlineData("ftp://reports.test/submit")]
+    public void CreateRefusesAServerUrlThatIsNotHttp(string url)
+    {
+        Assert.Throws<MissingSubmissionUrlException>(() => BelriTroNativeClient.Create(
+            new ZenvaviaConfiguration { ServerUrl = url }, null, new Dictionary<string, string>(), new string[0]));
+    }
+
+    [Fact]
+    public void CreateEnablesReportingWithAttributesAndAttachments()
+    {
+        var client = BelriTroNativeClient.Create(new ZenvaviaConfiguration { ServerUrl = "https://reports.test/crash" }, null,
+            new Dictionary<string, string> { ["user"] = "ann", ["build"] = "42" }, new[] { "/var/log/game.log" });
+
+        Assert.NotNull(client);
+        var text = ExitFlag();
+        Assert.Contains("url https://reports.test/crash\n", text);
+        Assert.Contains("attribute user=ann\n", text);
+        Assert.Contains("attribute build=42\n", text);
+        Assert.Contains("file game.log /var/log/game.log\n", text);
     }
 }
