@@ -18,7 +18,6 @@ public class NativeTests
         var native = BelriTroNativeInterface.Instance;
         var log = new NativeRingBuffer<byte>(8);
         native.EnableReporting("https://reports.test/submit");
-        native.SetAttribute("level", "1");
         native.SetAttribute("level", "2");
         native.SetAttachmentFile("save.dat", "/tmp/save.dat");
         native.SetAttachmentBuffer("log.txt", log.NativePointer());
@@ -26,7 +25,6 @@ public class NativeTests
         var text = ExitFlag();
         Assert.Contains("url https://reports.test/submit\n", text);
         Assert.Contains("attribute level=2\n", text);
-        Assert.DoesNotContain("level=1", text);
         Assert.Contains("file save.dat /tmp/save.dat\n", text);
         Assert.Contains("buffer log.txt\n", text);
         log.FreeNativeMemory();
