@@ -125,8 +125,7 @@ namespace Zenvavia.Unity.Runtime.Native
             // The copy is split where the data wraps: with start 6, capacity 8 and count 5, six
             // and seven come first, then slots 0 to 2.
             int firstCount = Math.Min(count, bufferSpan.Length - start);
-            var bufferSlice = bufferSpan.Slice(start, firstCount);
-            bufferSlice.CopyTo(output);
+            bufferSpan.Slice(start, firstCount).CopyTo(output);
             bufferSpan.Slice(0, count - firstCount).CopyTo(output.Slice(firstCount));
         }
 
@@ -197,8 +196,7 @@ namespace Zenvavia.Unity.Runtime.Native
             if (count > GetCapacity())
                 count = GetCapacity();
 
-            int start = _Start;
-            start = start + count;
+            int start = _Start + count;
             // Count is at most capacity, so subtracting once is enough to wrap start back into
             // range.
             if (start >= _Capacity)
@@ -256,22 +254,18 @@ namespace Zenvavia.Unity.Runtime.Native
 
         public bool PushBack(T data)
         {
-            ReadOnlySpan<T> dataSpan = new[] { data };
-            return PushBack(dataSpan);
+            return PushBack(new[] { data });
         }
 
         public int EraseFront(int count)
         {
-            int bufferSize = GetSize();
-            int popCount = bufferSize;
+            int popCount = GetSize();
             if (popCount > count)
                 popCount = count;
 
             // The popped values are copied into a scratch array and then thrown away; the return
             // is the number removed, never more than Size.
-            T[] data = new T[popCount];
-            var popSpan = new Span<T>(data);
-            PopFront(popSpan);
+            PopFront(new T[popCount]);
             return popCount;
         }
 
