@@ -140,7 +140,7 @@ namespace Zenvavia.Unity.Runtime.Native
 
         private T Get(int index)
         {
-            int count = GetCapacity();
+            int capacity = GetCapacity();
             // A negative index counts back from the end: -1 with size 5 becomes 4. The result is
             // wrapped once, so indexes beyond capacity are not folded.
             if (index < 0)
@@ -148,10 +148,10 @@ namespace Zenvavia.Unity.Runtime.Native
 
             int bufferIndex = GetStart() + index;
             if (bufferIndex < 0)
-                bufferIndex += count;
+                bufferIndex += capacity;
 
-            if (bufferIndex >= count)
-                bufferIndex -= count;
+            if (bufferIndex >= capacity)
+                bufferIndex -= capacity;
 
             var dataSpan = GetDataSpan();
             return dataSpan[bufferIndex];
@@ -279,28 +279,28 @@ namespace Zenvavia.Unity.Runtime.Native
                 throw new ArgumentException("count must be non-zero and positive");
 
             // Capacity grows by exactly count, so the new capacity is old capacity + count.
-            int oldCount = _Capacity;
-            int newCount = count + oldCount;
+            int oldCapacity = _Capacity;
+            int newCapacity = count + oldCapacity;
 
             // native alloc a new buffer:
             IntPtr oldPtr = _ptr;
             int oldStart = _Start;
             int oldSize = _Size;
 
-            _ptr = Marshal.AllocHGlobal(sizeof(RingBufferHeader) + newCount * sizeof(T));
+            _ptr = Marshal.AllocHGlobal(sizeof(RingBufferHeader) + newCapacity * sizeof(T));
 
             // The new block is raw memory from AllocHGlobal, so the header must be set before
             // PushBack reads it.
             _Start = 0;
             _Size = 0;
-            _Capacity = newCount;
+            _Capacity = newCapacity;
 
             Debug.Log("Re-Inserting old data into new buffer, size: " + _Size + " capacity " + _Capacity + " zzz " + oldSize);
 
             // Old values are pushed back in order, so they start at index 0 in the new block; the
             // second push holds the part that had wrapped.
-            Span<T> oldDataSpan = new((byte*)oldPtr + sizeof(RingBufferHeader), oldCount);
-            int firstSize = Math.Min(oldSize, oldCount - oldStart);
+            Span<T> oldDataSpan = new((byte*)oldPtr + sizeof(RingBufferHeader), oldCapacity);
+            int firstSize = Math.Min(oldSize, oldCapacity - oldStart);
             PushBack(oldDataSpan.Slice(oldStart, firstSize));
             PushBack(oldDataSpan.Slice(0, oldSize - firstSize));
 
